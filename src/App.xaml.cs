@@ -1,0 +1,12 @@
+using System.Windows;
+
+namespace Free_Media_Player
+{
+    /// <summary>
+    /// Interaction logic for App.xaml
+    /// </summary>
+    public partial class App : Application
+    {
+        public static string[] mArgs;
+    }
+}
