@@ -8,5 +8,10 @@ namespace Free_Media_Player
     public partial class App : Application
     {
         public static string[] mArgs;
+
+        private void Application_Startup(object sender, StartupEventArgs e)
+        {
+            mArgs = e.Args;
+        }
     }
 }
