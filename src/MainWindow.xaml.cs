@@ -48,6 +48,8 @@ namespace Free_Media_Player
                 if (mParams[0] != "Stopped")
                 {
                     lbPlaylist.Items.Add(mParams[0]);
+                    Total_Tracks++;
+                    lbPlaylist.SelectedIndex = 0;
                     StartOperations(mParams[0]);
                 }
             }
@@ -211,8 +213,11 @@ namespace Free_Media_Player
 
         private void lbPlaylist_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
-            mp.Stop();
-            StartOperations();
+            if (lbPlaylist.SelectedItem != null)
+            {
+                mp.Stop();
+                StartOperations();
+            }
         }
         private void StopOperations()
         {
@@ -232,6 +237,7 @@ namespace Free_Media_Player
 
         private void StartOperations()
         {
+            Is_Reached_To_End = false;
             mp.Source = new Uri(lbPlaylist.SelectedItem.ToString(), UriKind.RelativeOrAbsolute);
             lblFilename.Text = System.IO.Path.GetFileName(lbPlaylist.SelectedItem.ToString());
             lblFilename.Visibility = Visibility.Visible;
