@@ -242,7 +242,7 @@ namespace Free_Media_Player
             lblFilename.Text = System.IO.Path.GetFileName(lbPlaylist.SelectedItem.ToString());
             lblFilename.Visibility = Visibility.Visible;
             lblCurrentlyPlaying.Visibility = Visibility.Visible;
-            mp.Volume = (double)sldVolume.Value;
+            mp.Volume = sldVolume.Value;
             mp.Play();
             dispatcherTimer.Start();
             btnPlayPause.IsChecked = true;
@@ -255,7 +255,7 @@ namespace Free_Media_Player
             lblFilename.Text = System.IO.Path.GetFileName(str);
             lblFilename.Visibility = Visibility.Visible;
             lblCurrentlyPlaying.Visibility = Visibility.Visible;
-            mp.Volume = (double)sldVolume.Value;
+            mp.Volume = sldVolume.Value;
             mp.Play();
             dispatcherTimer.Start();
             btnPlayPause.IsChecked = true;
@@ -292,14 +292,14 @@ namespace Free_Media_Player
                 mp.IsMuted = false;
                 btnMute.IsChecked = false;
                 sldVolume.Value += 0.025;
-                mp.Volume = (double)sldVolume.Value;
+                mp.Volume = sldVolume.Value;
             }
             if (e.Delta < 0)
             {
                 mp.IsMuted = false;
                 btnMute.IsChecked = false;
                 sldVolume.Value -= 0.025;
-                mp.Volume = (double)sldVolume.Value;
+                mp.Volume = sldVolume.Value;
             }
 
         }
@@ -329,7 +329,7 @@ namespace Free_Media_Player
         {
             try
             {
-                mp.Volume = (double)sldVolume.Value;
+                mp.Volume = sldVolume.Value;
             }
             catch (Exception)
             {
